@@ -16,7 +16,7 @@ namespace OpenInWord
         static void Main()
         {
             // A line of 50 '=' marks where each run starts in the shared log file.
-            Logger.Log("=" + new string('=', 49));
+            Logger.Log(new string('=', 50));
             Logger.Log("התוכנה התחילה לפעול");
 
             Application.EnableVisualStyles();
