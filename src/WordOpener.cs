@@ -176,7 +176,7 @@ namespace OpenInWord
                 LogInfo("קובץ DOCX נשמר בהצלחה");
 
                 // Close documents
-                tempDoc!.Close(WdSaveOptions.wdDoNotSaveChanges);
+                tempDoc.Close(WdSaveOptions.wdDoNotSaveChanges);
                 // The document is closed before Quit, and the proxies are disposed only after
                 // both.
                 tempWord.Quit();
