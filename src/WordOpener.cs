@@ -62,7 +62,7 @@ namespace OpenInWord
 
                 using (var writer = new StreamWriter(htmlPath, false, Encoding.UTF8))
                 {
-                    // כותב את ה-HTML כולו בלי סגנון CSS חברי יימיני (text-align: right)
+                    // כותב את ה-HTML כולו בלי סגנון CSS של יישור לימין (text-align: right)
                     writer.WriteLine("<!DOCTYPE html>");
                     writer.WriteLine("<html lang=\"he\">");
                     writer.WriteLine("<head>");
